@@ -224,7 +224,7 @@ namespace Alnonex.Api
             data.Side = dataRef->OrdSide;
             // 49 is the character code of '1'. Only that exchange code carries an explicit add,
             // delete or status order type, and both order numbers then take OrdNo.
-            if (dataRef->ExchangeID.FixedElementField == 49)
+            if (dataRef->ExchangeID[0] == 49)
             {
                 data.PriceType = HsNsqApiStructures.SZPriceType.HS_ORT_Market;
                 switch (dataRef->OrdType)

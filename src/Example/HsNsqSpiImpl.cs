@@ -163,15 +163,14 @@ namespace Alnonex.Api.Example
             /// Runs on the consumer thread from TaskScheduler.Default, not the feed thread. The
             /// slot is reused after this returns, so anything kept must be copied out first.
             /// </summary>
-            public void OnEvent(ref HsNsqApiStructures.NsqSecuDepthMarketDataField input, long sequence, bool endOfBatch)
+            public unsafe void OnEvent(ref HsNsqApiStructures.NsqSecuDepthMarketDataField input, long sequence, bool endOfBatch)
             {
                 // 处理行情数据的示例代码
                 Console.WriteLine($"📊 收到行情数据: 证券={input.InstrumentID}");
                 Console.WriteLine($"    最新价={input.LastPrice:F2} 成交量={input.TradeVolume}");
-                // FixedElementField reads only element zero of the fixed buffer, i.e. the best bid
-                // and ask level.
-                Console.WriteLine($"    买一价={input.BidPrice.FixedElementField:F2} 量={input.BidVolume.FixedElementField}");
-                Console.WriteLine($"    卖一价={input.AskPrice.FixedElementField:F2} 量={input.AskVolume.FixedElementField}");
+                // Element zero of each fixed buffer is the best bid and ask level.
+                Console.WriteLine($"    买一价={input.BidPrice[0]:F2} 量={input.BidVolume[0]}");
+                Console.WriteLine($"    卖一价={input.AskPrice[0]:F2} 量={input.AskVolume[0]}");
                 Console.WriteLine($"    序列号={sequence} 批次结束={endOfBatch}");
             }
         }
