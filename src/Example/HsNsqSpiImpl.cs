@@ -135,10 +135,16 @@ namespace Alnonex.Api.Example
         }
 
         /// <summary>
-        /// Same pipeline for tick-by-tick data, returned as a one-element array; all entrust,
-        /// cancel and trade ticks share this one buffer and handler.
+        /// Same pipeline for tick-by-tick data, one ring per partition: HsNsqApiCallbackWrapper
+        /// picks ring ChannelNo &amp; 1, so two started rings are returned, each with its own
+        /// handler.
         /// </summary>
         public ValueDisruptor<HsNsqApiStructures.Lev2NGTSTickField>[] OnRtnNGTSTick()
+        {
+            return new[] { CreateNGTSTickDisruptor(), CreateNGTSTickDisruptor() };
+        }
+
+        private static ValueDisruptor<HsNsqApiStructures.Lev2NGTSTickField> CreateNGTSTickDisruptor()
         {
             var disruptor = new ValueDisruptor<HsNsqApiStructures.Lev2NGTSTickField>(
    () => new HsNsqApiStructures.Lev2NGTSTickField(),
@@ -153,7 +159,7 @@ namespace Alnonex.Api.Example
             // 启动 Disruptor
             disruptor.Start();
 
-            return new[] { disruptor };
+            return disruptor;
         }
 
 
