@@ -7,6 +7,7 @@
 #include <cstring>
 #include <ctime>
 #include <fstream>
+#include <iconv.h>
 #include <map>
 #include <mutex>
 #include <sstream>
@@ -62,6 +63,19 @@ inline int now_hhmmssmmm() {
 template <size_t N> inline void put(char (&dest)[N], const std::string& text) {
     std::memset(dest, 0, N);
     std::memcpy(dest, text.data(), text.size() < N - 1 ? text.size() : N - 1);
+}
+
+// Copies UTF-8 text into a fixed field that the C# side decodes as GBK (code page 936).
+template <size_t N> inline void put_gbk(char (&dest)[N], const std::string& utf8) {
+    std::memset(dest, 0, N);
+    iconv_t cd = iconv_open("GBK", "UTF-8");
+    if (cd == (iconv_t)-1) return;
+    char* in = const_cast<char*>(utf8.data());
+    size_t inLeft = utf8.size();
+    char* out = dest;
+    size_t outLeft = N - 1;
+    iconv(cd, &in, &inLeft, &out, &outLeft);
+    iconv_close(cd);
 }
 
 // Reads a fixed char field that may lack its terminator.
