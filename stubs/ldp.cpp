@@ -7,11 +7,8 @@
 // (see README.md).
 #include "standin.h"
 
-#include <condition_variable>
 #include <cstdint>
 #include <deque>
-#include <functional>
-#include <thread>
 #include <vector>
 
 struct CHSSecuRspInfoField { int32_t ErrorID; char ErrorMsg[256]; };
@@ -191,11 +188,6 @@ struct Holding {
     double begin = 0, volume = 0, frozen = 0, cost = 0, bought = 0, boughtBalance = 0, sold = 0, soldBalance = 0;
 };
 
-struct Order {
-    CHSSecuOrderField field;
-    double frozenCash, frozenVolume;
-};
-
 enum Rsp { Authenticate, UserLogin, FundAlloc, QryStkcode, OrderInsert, OrderAction, QryHold, QryFund, QryOrder, QryTrade, RspCount };
 
 class LdpApi {
@@ -208,8 +200,7 @@ public:
     std::vector<Security> securities;
     std::vector<Holding> holdings;
 
-    ConnectedFn onConnected = nullptr;
-    DisconnectedFn onDisconnected = nullptr;
+    ConnectedFn onConnected = nullptr;  // no disconnect ever happens, so OnFrontDisconnected is not kept
     RspFn rsp[RspCount] = {};
     RtnFn onRtnOrder = nullptr, onRtnTrade = nullptr;
 
@@ -246,38 +237,12 @@ public:
     }
 
     int init(const std::string& front) {
-        std::lock_guard<std::mutex> lock(mutex_);
         log_.write("init " + front);
-        if (started_) return -1;
-        started_ = true;
-        thread_ = std::thread(&LdpApi::run, this);
-        return 0;
+        return thread_.start([this] { run(); });
     }
 
-    // Requests run in order on the API thread, so they may be sent from inside a callback.
-    int post(std::function<void()> work) {
-        std::lock_guard<std::mutex> lock(mutex_);
-        if (!started_) return -1;
-        queue_.push_back(std::move(work));
-        cv_.notify_all();
-        return 0;
-    }
-
-    // Stops the thread; false when called on it, in which case the instance is left to it.
-    bool stop() {
-        {
-            std::lock_guard<std::mutex> lock(mutex_);
-            stop_ = true;
-        }
-        cv_.notify_all();
-        if (!thread_.joinable()) return true;
-        if (thread_.get_id() == std::this_thread::get_id()) {
-            thread_.detach();
-            return false;
-        }
-        thread_.join();
-        return true;
-    }
+    int post(std::function<void()> work) { return thread_.post(std::move(work)); }
+    bool stop() { return thread_.stop(); }
 
     void authenticate(CHSSecuReqAuthenticateField req, int id) {
         bool ok = standin::get(req.AccountID) == accountId && standin::get(req.AppID) == appId &&
@@ -321,8 +286,7 @@ public:
             reply(OrderInsert, &rsp, error, kRefusals[error - 3001], id);
             return;
         }
-        Order o{};
-        auto& f = o.field;
+        CHSSecuOrderField f{};
         f.TradingDay = standin::today();
         standin::put(f.AccountID, accountId);
         f.OrderPartition = kPartitionSecu;
@@ -345,11 +309,9 @@ public:
         f.BranchID = 1;
         f.OrderStatus = kReported;
         f.OrderAssStatus = kAssConfirmed;
-        o.frozenCash = req.Direction == kBuy ? price * req.OrderVolume : 0;
-        o.frozenVolume = req.Direction == kSell ? req.OrderVolume : 0;
-        f.FrozenBalance = o.frozenCash;
-        frozenCash_ += o.frozenCash;
-        if (h) h->frozen += o.frozenVolume;
+        f.FrozenBalance = req.Direction == kBuy ? price * req.OrderVolume : 0;
+        frozenCash_ += f.FrozenBalance;
+        if (req.Direction == kSell) h->frozen += req.OrderVolume;
 
         rsp.OrderPartition = f.OrderPartition;
         std::memcpy(rsp.BrokerOrderID, f.BrokerOrderID, sizeof rsp.BrokerOrderID);
@@ -359,8 +321,8 @@ public:
         rsp.ClientOrderID = f.ClientOrderID;
         std::memcpy(rsp.OrderID, f.OrderID, sizeof rsp.OrderID);
         reply(OrderInsert, &rsp, 0, "", id);
-        orders_.push_back(o);
-        if (onRtnOrder) onRtnOrder(&orders_.back().field);
+        orders_.push_back(f);
+        if (onRtnOrder) onRtnOrder(&orders_.back());
         if (market || (req.Direction == kBuy ? req.OrderPrice >= p->reference : req.OrderPrice <= p->reference))
             fill(orders_.back(), *p);
     }
@@ -369,19 +331,17 @@ public:
         CHSSecuRspOrderActionField rsp{};
         if (!loggedIn(OrderAction, &rsp, id)) return;
         std::string broker = standin::get(req.BrokerOrderID), ref = standin::get(req.OrderRef);
-        Order* o = nullptr;
+        CHSSecuOrderField* o = nullptr;
         for (auto& each : orders_)
-            if (broker.empty() ? standin::get(each.field.OrderRef) == ref && each.field.SessionID == req.SessionID
-                               : standin::get(each.field.BrokerOrderID) == broker)
+            if (broker.empty() ? standin::get(each.OrderRef) == ref && each.SessionID == req.SessionID
+                               : standin::get(each.BrokerOrderID) == broker)
                 o = &each;
-        if (!o || o->field.OrderStatus != kReported) {
+        if (!o || o->OrderStatus != kReported) {
             reply(OrderAction, &rsp, o ? 4002 : 4001, o ? "撤单失败：委托已成交或已撤销" : "撤单失败：委托不存在", id);
             return;
         }
-        auto& f = o->field;
-        frozenCash_ -= o->frozenCash;
-        if (Holding* h = holding(standin::get(f.ExchangeID), standin::get(f.StockCode))) h->frozen -= o->frozenVolume;
-        o->frozenCash = o->frozenVolume = f.FrozenBalance = 0;
+        auto& f = *o;
+        unfreeze(f);
         f.WithdrawOrderStatus = f.OrderStatus;
         f.OrderStatus = kCanceled;
         f.OrderAssStatus = kAssCancelConfirmed;
@@ -458,7 +418,7 @@ public:
         if (!loggedIn(QryOrder, &rsp, id)) return;
         std::vector<CHSSecuOrderField> rows;
         for (auto& o : orders_)
-            if (selected(req, o.field)) rows.push_back(o.field);
+            if (selected(req, o)) rows.push_back(o);
         replyRows(QryOrder, rows, id);
     }
 
@@ -515,15 +475,9 @@ private:
         log_.write("front connected");
         if (onConnected) onConnected();
         for (;;) {
-            std::function<void()> work;
-            {
-                std::unique_lock<std::mutex> lock(mutex_);
-                cv_.wait(lock, [&] { return stop_ || !queue_.empty(); });
-                if (stop_) return;
-                work = std::move(queue_.front());
-                queue_.pop_front();
-            }
-            work();
+            std::optional<std::function<void()>> work;
+            if (!thread_.wait(work, [] { return false; })) return;
+            (*work)();
         }
     }
 
@@ -568,18 +522,22 @@ private:
         return nullptr;
     }
 
+    // Releases what an open order holds: its cash for a buy, its volume for a sell.
+    void unfreeze(CHSSecuOrderField& f) {
+        frozenCash_ -= f.FrozenBalance;
+        f.FrozenBalance = 0;
+        if (f.Direction == kSell) holding(standin::get(f.ExchangeID), standin::get(f.StockCode))->frozen -= f.OrderVolume;
+    }
+
     // Fills the whole order at the security's reference price.
-    void fill(Order& o, const Security& p) {
-        auto& f = o.field;
+    void fill(CHSSecuOrderField& f, const Security& p) {
+        unfreeze(f);
         double volume = f.OrderVolume, amount = volume * p.reference;
         Holding* h = holding(p.exchange, p.code);
         if (!h) {
             holdings.push_back(Holding{p.exchange, p.code});
             h = &holdings.back();
         }
-        frozenCash_ -= o.frozenCash;
-        h->frozen -= o.frozenVolume;
-        o.frozenCash = o.frozenVolume = f.FrozenBalance = 0;
         if (f.Direction == kBuy) {
             cash -= amount;
             h->cost = (h->cost * h->volume + amount) / (h->volume + volume);
@@ -633,14 +591,11 @@ private:
     }
 
     standin::Log log_;
-    std::thread thread_;
-    std::mutex mutex_;
-    std::condition_variable cv_;
-    std::deque<std::function<void()>> queue_;
-    bool started_ = false, stop_ = false, authenticated_ = false;
+    standin::ApiThread<std::function<void()>> thread_;
+    bool authenticated_ = false;
     int session_ = 0, orderIds_ = 0, transfers_ = 0;
     double frozenCash_ = 0;
-    std::deque<Order> orders_;
+    std::deque<CHSSecuOrderField> orders_;
     std::deque<CHSSecuTradeField> trades_;
     static int sessions_;
 };
@@ -687,7 +642,7 @@ void LdpRegisterFunctionPointerCallbacks(void* api, ConnectedFn onFrontConnected
                                          RspFn onRspQryTrade, RtnFn onRtnOrder, RtnFn onRtnTrade) {
     auto* ldp = static_cast<LdpApi*>(api);
     ldp->onConnected = onFrontConnected;
-    ldp->onDisconnected = onFrontDisconnected;
+    (void)onFrontDisconnected;
     RspFn rsp[RspCount] = {onRspAuthenticate, onRspUserLogin, onRspFundAlloc, onRspQryStkcode, onRspOrderInsert,
                            onRspOrderAction, onRspQryHold, onRspQryFund, onRspQryOrder, onRspQryTrade};
     std::memcpy(ldp->rsp, rsp, sizeof rsp);

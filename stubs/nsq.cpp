@@ -5,12 +5,9 @@
 // the plain text file that the config's [nsq] replay_file names (see README.md), then closes.
 #include "standin.h"
 
-#include <condition_variable>
 #include <cstdint>
 #include <cstdlib>
-#include <deque>
 #include <set>
-#include <thread>
 #include <vector>
 
 #pragma pack(push, 4)
@@ -211,42 +208,10 @@ public:
     OnEntrustFn onEntrust = nullptr;
     OnTradeFn onTrade = nullptr;
 
-    int init() {
-        std::lock_guard<std::mutex> lock(mutex_);
-        if (started_) return -1;
-        started_ = true;
-        thread_ = std::thread(&NsqApi::run, this);
-        return 0;
-    }
-
-    // Requests are queued for the API thread, so they may be sent from inside a callback.
-    int post(Request r) {
-        std::lock_guard<std::mutex> lock(mutex_);
-        if (!started_) return -1;
-        queue_.push_back(std::move(r));
-        cv_.notify_all();
-        return 0;
-    }
-
-    int join() {
-        if (thread_.joinable() && thread_.get_id() != std::this_thread::get_id()) thread_.join();
-        return 0;
-    }
-
-    // Stops the thread; false when called on it, in which case the instance is left to it.
-    bool stop() {
-        {
-            std::lock_guard<std::mutex> lock(mutex_);
-            stop_ = true;
-        }
-        cv_.notify_all();
-        if (thread_.joinable() && thread_.get_id() == std::this_thread::get_id()) {
-            thread_.detach();
-            return false;
-        }
-        join();
-        return true;
-    }
+    int init() { return thread_.start([this] { run(); }); }
+    int post(Request r) { return thread_.post(std::move(r)); }
+    int join() { thread_.join(); return 0; }
+    bool stop() { return thread_.stop(); }
 
 private:
     void run() {
@@ -255,20 +220,10 @@ private:
         size_t next = 0;
         int reason = 0;
         for (;;) {
-            Request r;
-            bool have = false;
-            {
-                std::unique_lock<std::mutex> lock(mutex_);
-                cv_.wait(lock, [&] { return stop_ || !queue_.empty() || (loggedIn_ && subscribed_); });
-                if (stop_) return;
-                if (!queue_.empty()) {
-                    r = std::move(queue_.front());
-                    queue_.pop_front();
-                    have = true;
-                }
-            }
-            if (have) {
-                if (!handle(r)) {
+            std::optional<Request> r;
+            if (!thread_.wait(r, [&] { return loggedIn_ && subscribed_; })) return;
+            if (r) {
+                if (!handle(*r)) {
                     reason = kErrEmptyAccount;
                     break;
                 }
@@ -300,12 +255,12 @@ private:
             }
             log_.write("login " + account + " -> " + std::to_string(info.ErrorID));
             if (onLogin) onLogin(&rsp, &info, r.requestId, 1);
-            std::lock_guard<std::mutex> lock(mutex_);
+            std::lock_guard<std::mutex> lock(thread_.mutex);
             loggedIn_ = info.ErrorID == 0;
             return loggedIn_;
         }
         bool add = r.kind == Request::Subscribe;
-        std::lock_guard<std::mutex> lock(mutex_);
+        std::lock_guard<std::mutex> lock(thread_.mutex);
         for (const auto& key : r.keys) {
             log_.write(std::string(add ? "subscribe " : "cancel ") + r.what + " " + key);
             if (r.what == 'S') change(snapshots_, key, add);
@@ -323,7 +278,7 @@ private:
     void emit(Record& r) {
         bool wanted;
         {
-            std::lock_guard<std::mutex> lock(mutex_);
+            std::lock_guard<std::mutex> lock(thread_.mutex);
             auto& set = r.kind == 'S' ? snapshots_ : r.kind == 'E' ? entrusts_ : trades_;
             wanted = set.count(r.key) != 0;
         }
@@ -334,12 +289,9 @@ private:
     }
 
     standin::Log log_;
-    std::thread thread_;
-    std::mutex mutex_;
-    std::condition_variable cv_;
-    std::deque<Request> queue_;
+    standin::ApiThread<Request> thread_;
     std::set<std::string> snapshots_, entrusts_, trades_;
-    bool started_ = false, stop_ = false, loggedIn_ = false, subscribed_ = false;
+    bool loggedIn_ = false, subscribed_ = false;
     int sessions_ = 0;
 };
 

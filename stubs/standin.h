@@ -3,16 +3,21 @@
 // log file and the fixed-size text fields. No network: all data comes from plain text files.
 #pragma once
 
+#include <condition_variable>
 #include <cstdio>
 #include <cstring>
 #include <ctime>
+#include <deque>
+#include <functional>
 #include <fstream>
 #include <iconv.h>
 #include <map>
 #include <mutex>
+#include <optional>
 #include <sstream>
 #include <string>
 #include <sys/stat.h>
+#include <thread>
 
 namespace standin {
 
@@ -101,6 +106,69 @@ public:
 private:
     std::string path_;
     std::mutex mutex_;
+};
+
+// The API thread of one instance and the queue of requests it works through: started once by
+// Init, stopped by Release. Requests are queued, so they may be sent from inside a callback.
+template <typename Work> class ApiThread {
+public:
+    std::mutex mutex;  // also guards the owner's state that requests and the thread share
+
+    // -1 when it was started before.
+    int start(std::function<void()> run) {
+        std::lock_guard<std::mutex> lock(mutex);
+        if (started_) return -1;
+        started_ = true;
+        thread_ = std::thread(std::move(run));
+        return 0;
+    }
+
+    // -1 before start.
+    int post(Work work) {
+        std::lock_guard<std::mutex> lock(mutex);
+        if (!started_) return -1;
+        queue_.push_back(std::move(work));
+        cv_.notify_all();
+        return 0;
+    }
+
+    // On the thread: waits for work, for ready() or for the stop. False once stopping; else the
+    // next work, if there is any, is in out.
+    template <typename Ready> bool wait(std::optional<Work>& out, Ready ready) {
+        std::unique_lock<std::mutex> lock(mutex);
+        cv_.wait(lock, [&] { return stopping_ || !queue_.empty() || ready(); });
+        if (stopping_) return false;
+        if (!queue_.empty()) {
+            out = std::move(queue_.front());
+            queue_.pop_front();
+        }
+        return true;
+    }
+
+    void join() {
+        if (thread_.joinable() && thread_.get_id() != std::this_thread::get_id()) thread_.join();
+    }
+
+    // Stops the thread; false when called on it, in which case the instance is left to it.
+    bool stop() {
+        {
+            std::lock_guard<std::mutex> lock(mutex);
+            stopping_ = true;
+        }
+        cv_.notify_all();
+        if (thread_.joinable() && thread_.get_id() == std::this_thread::get_id()) {
+            thread_.detach();
+            return false;
+        }
+        join();
+        return true;
+    }
+
+private:
+    std::thread thread_;
+    std::condition_variable cv_;
+    std::deque<Work> queue_;
+    bool started_ = false, stopping_ = false;
 };
 
 }  // namespace standin

@@ -179,7 +179,8 @@ public class LdpApiTests : IDisposable
         Assert.NotEmpty(rsp.BrokerOrderID);
         var resting = (CHSSecuOrderField)Next("order").Data!;
         Assert.Equal((OrderStatus.Reported, "万科A", 0.0), (resting.OrderStatus, resting.StockName, resting.TradeVolume));
-        Assert.Equal((100000.0, 100000 - 12940.0), (Fund().CurrentBalance, Fund().AvailableBalance));
+        var frozen = Fund();
+        Assert.Equal((100000.0, 100000 - 12940.0), (frozen.CurrentBalance, frozen.AvailableBalance));
 
         Insert("000002", OrderDirection.Buy, 6.60, 100, "r2");
         Ok<CHSSecuRspOrderInsertField>("insert");
