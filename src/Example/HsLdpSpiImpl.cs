@@ -160,7 +160,7 @@ namespace Alnonex.Api.Example
                 Console.WriteLine($"   持仓数量: {rspQryHold.CurrentVolume}");
                 Console.WriteLine($"   可用数量: {rspQryHold.AvailableVolume}");
                 Console.WriteLine($"   成本价: {rspQryHold.AvBuyPrice:F4}");
-                Console.WriteLine($"   市值: {rspQryHold.AssetPrice:F2}");
+                Console.WriteLine($"   市值: {rspQryHold.MarketValue:F2}");
                 Console.WriteLine($"   是否最后一条: {bIsLast}");
                 if (!bIsLast)
                 {
