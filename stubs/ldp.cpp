@@ -413,23 +413,18 @@ public:
                (q.ClientOrderID == 0 || q.ClientOrderID == f.ClientOrderID);
     }
 
-    void queryOrder(CHSSecuReqQryOrderField req, int id) {
-        CHSSecuOrderField rsp{};
-        if (!loggedIn(QryOrder, &rsp, id)) return;
-        std::vector<CHSSecuOrderField> rows;
-        for (auto& o : orders_)
-            if (selected(req, o)) rows.push_back(o);
-        replyRows(QryOrder, rows, id);
+    // Orders and trades are queried with the same filter fields.
+    template <typename T> void queryRows(Rsp kind, const std::deque<T>& all, const CHSSecuReqQryOrderField& req, int id) {
+        T rsp{};
+        if (!loggedIn(kind, &rsp, id)) return;
+        std::vector<T> rows;
+        for (auto& f : all)
+            if (selected(req, f)) rows.push_back(f);
+        replyRows(kind, rows, id);
     }
 
-    void queryTrade(CHSSecuReqQryTradeField req, int id) {
-        CHSSecuTradeField rsp{};
-        if (!loggedIn(QryTrade, &rsp, id)) return;
-        std::vector<CHSSecuTradeField> rows;
-        for (auto& t : trades_)
-            if (selected(req, t)) rows.push_back(t);
-        replyRows(QryTrade, rows, id);
-    }
+    void queryOrder(CHSSecuReqQryOrderField req, int id) { queryRows(QryOrder, orders_, req, id); }
+    void queryTrade(CHSSecuReqQryTradeField req, int id) { queryRows(QryTrade, trades_, req, id); }
 
     void queryStkcode(CHSSecuReqQryStkcodeField req, int id) {
         CHSSecuRspQryStkcodeField rsp{};
