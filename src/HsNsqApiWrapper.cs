@@ -19,11 +19,10 @@ public partial class HsNsqApi : IHsNsqApi, IDisposable
     #region P/Invoke Declarations
 
     /// <summary>
-    /// The returned char pointer is decoded as UTF-8 into a managed string.
+    /// The returned char pointer is the library's own text: it is decoded as UTF-8 and never freed.
     /// </summary>
     [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
-    [return: MarshalAs(UnmanagedType.LPUTF8Str)]
-    private static extern string GetApiVersion();
+    private static extern IntPtr GetApiVersion();
 
     [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
     private static extern IntPtr CreateNsqApiExt(
@@ -134,7 +133,7 @@ public partial class HsNsqApi : IHsNsqApi, IDisposable
     public string GetNsqApiVersion()
     {
         // No disposed check is made, because the version call does not use the instance handle.
-        return GetApiVersion();
+        return Marshal.PtrToStringUTF8(GetApiVersion())!;
     }
 
     /// <summary>

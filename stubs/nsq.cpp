@@ -307,8 +307,8 @@ int post_symbols(void* api, Request::Kind kind, char what, const NsqReqSecuDepth
 
 extern "C" {
 
-// The caller frees the text with free().
-char* GetApiVersion() { return strdup("Alnonex NSQ stand-in 1.0.0"); }
+// Static text owned by the library; the caller only reads it.
+const char* GetApiVersion() { return "Alnonex NSQ stand-in 1.0.0"; }
 
 void* CreateNsqApiExt(const char* logPath, const char* configPath) {
     std::map<std::string, std::string> config;
