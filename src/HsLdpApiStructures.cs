@@ -1821,11 +1821,10 @@ public static class StructHelper
     {
         // 先将string编码到临时buffer
         Span<byte> tempBuffer = stackalloc byte[maxLength];
-        // Throws ArgumentException if the encoded text needs more than maxLength bytes, so
-        // overlong input fails here instead of being cut. Text of exactly maxLength bytes gets
-        // through and is trimmed by one byte in the overload below. A null value throws before
-        // encoding.
-        var bytesWritten = Gbk.GetBytes(value.AsSpan(), tempBuffer);
+        // Encodes only the whole characters that fit in maxLength bytes, so overlong input is cut
+        // here instead of failing. The overload below then trims to maxLength - 1 bytes. A null
+        // value gives an empty span and writes an empty field.
+        Gbk.GetEncoder().Convert(value.AsSpan(), tempBuffer, true, out _, out var bytesWritten, out _);
         // Only the bytes actually produced are passed on, so stale stack contents past
         // bytesWritten are never copied.
         SetFixedString(dest, maxLength, tempBuffer[..bytesWritten]);

@@ -63,12 +63,12 @@ public static class HsNsqApiStructures
         public static unsafe void SetFixedString(byte* dest, int maxLength, string value)
         {
             // The scratch buffer is exactly maxLength bytes. If the GBK form of value is longer,
-            // GetBytes throws instead of truncating, so only strings that fit in maxLength bytes
-            // are accepted. A null value gives an empty span and writes an empty field.
+            // the encoder stops at the last whole character that fits, so the text is cut rather
+            // than refused. A null value gives an empty span and writes an empty field.
             Span<byte> bytes = stackalloc byte[maxLength];
             // A single Chinese character is two bytes in code page 936, so the byte count can be
             // up to twice the character count.
-            var len = Gbk.GetBytes(value.AsSpan(), bytes);
+            Gbk.GetEncoder().Convert(value.AsSpan(), bytes, true, out _, out var len, out _);
             // Slicing to len and passing it on trims once more to maxLength - 1, which leaves room
             // for the terminator.
             SetFixedString(dest, maxLength, bytes[..len]);

@@ -34,8 +34,11 @@ public class StructHelperTests
         Assert.Equal("12", HsLdpApiStructures.StructHelper.GetFixedString(code));
         Assert.Equal(0, code[3]);
 
-        // GBK text longer than the field is refused rather than cut.
-        Assert.Throws<ArgumentException>(() => HsLdpApiStructures.StructHelper.SetFixedString(code, 7, "一二三四"));
+        // GBK text longer than the field is cut to maxLength - 1 bytes, in both helpers.
+        HsLdpApiStructures.StructHelper.SetFixedString(code, 7, "一二三四");
+        Assert.Equal("一二三", HsLdpApiStructures.StructHelper.GetFixedString(code));
+        HsNsqApiStructures.StructHelper.SetFixedString(code, 7, "一二三四");
+        Assert.Equal("一二三", HsNsqApiStructures.StructHelper.GetFixedString(code));
     }
 
     [Fact]
