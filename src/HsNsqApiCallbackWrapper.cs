@@ -241,10 +241,13 @@ namespace Alnonex.Api
                         break;
                     case HsNsqApiStructures.HSOrdType.HS_ORT_Status:
                         data.TickType = HsNsqApiStructures.LTickType.Status;
+                        data.BuyNo = dataRef->OrdNo;
+                        data.SellNo = dataRef->OrdNo;
                         break;
                     default:
-                        // For an unrecognised order type the tick type is not written, so the slot
-                        // keeps the value left by its previous use.
+                        // An unrecognised order type gets no tick kind, rather than the one left in
+                        // the slot by its previous use.
+                        data.TickType = default;
                         break;
                 }
             }

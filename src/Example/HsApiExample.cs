@@ -210,7 +210,7 @@ namespace Alnonex.Api.Example
             if (success)
             {
                 // 测试委托录入
-                await TestOrderInsert();
+                success = await TestOrderInsert();
             }
 
             // The cancel step reads _orderRef and _sessionId, which are set by the insert step and
@@ -218,19 +218,19 @@ namespace Alnonex.Api.Example
             if (success)
             {
                 // 测试委托撤回
-                await TestOrderAction();
+                success = await TestOrderAction();
             }
 
             if (success)
             {
                 // 测试持仓查询
-                await TestQueryHold();
+                success = await TestQueryHold();
             }
 
             if (success)
             {
                 // 测试资金查询
-                await TestQueryFund();
+                success = await TestQueryFund();
             }
 
             Console.WriteLine("\n==================================");
