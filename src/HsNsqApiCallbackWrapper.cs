@@ -14,7 +14,7 @@ namespace Alnonex.Api
     {
         private static IHsNsqSpi? _spiInstance = null;
         private static ValueDisruptor<HsNsqApiStructures.NsqSecuDepthMarketDataField> _marketDisruptor = null;
-        private static ValueDisruptor<HsNsqApiStructures.Lev2NGTSTickField>[] _ngtsDisruptor = null;
+        private static ValueDisruptor<HsNsqApiStructures.Lev2NGTSTickField>[] _ngtsDisruptors = null;
         private const int NgtsIndexMask = 1;
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Alnonex.Api
             // The disruptors are fetched once here, so the hot callbacks read fields directly
             // instead of calling through the interface on every tick.
             _marketDisruptor = spi.OnRtnMarketData();
-            _ngtsDisruptor = spi.OnRtnNGTSTick();
+            _ngtsDisruptors = spi.OnRtnNGTSTick();
         }
 
         /// <summary>
@@ -41,9 +41,9 @@ namespace Alnonex.Api
             _spiInstance = null;
 
             _marketDisruptor?.Shutdown();
-            if (_ngtsDisruptor != null && _ngtsDisruptor.Length > 0)
+            if (_ngtsDisruptors != null && _ngtsDisruptors.Length > 0)
             {
-                foreach (var item in _ngtsDisruptor)
+                foreach (var item in _ngtsDisruptors)
                 {
                     item.Shutdown();
                 }
@@ -160,7 +160,6 @@ namespace Alnonex.Api
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveOptimization)]
         public static unsafe void OnRtnTransactionTradeCallback(HsNsqApiStructures.NsqSecuTransactionTradeDataField* dataRef)
         {
-            var circleRef = _ngtsDisruptor;
             // ChannelNo & 1 keeps only the lowest bit, so the index is always 0 or 1, whatever the
             // channel value. Channel 5 goes to ring 1 and channel 6 to ring 0. The array from
             // OnRtnNGTSTick must therefore hold at least two disruptors.
@@ -170,8 +169,8 @@ namespace Alnonex.Api
             // at method exit, after every field below is written. Consumers never see a
             // half-filled tick. The slot is reused, so any field not assigned here keeps whatever
             // an earlier tick left in it.
-            using var sw = circleRef[index].PublishEvent();
-            ref var data = ref sw.Event();
+            using var scope = _ngtsDisruptors[index].PublishEvent();
+            ref var data = ref scope.Event();
             data.StockCode = dataRef->InstrumentID;
             data.MainSeq = dataRef->ChannelNo;
             data.SubSeq = dataRef->SeqNo;
@@ -210,11 +209,10 @@ namespace Alnonex.Api
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.AggressiveOptimization)]
         public static unsafe void OnRtnTransactionEntrustCallback(HsNsqApiStructures.NsqSecuTransactionEntrustDataField* dataRef)
         {
-            var circleRef = _ngtsDisruptor;
             var index = dataRef->ChannelNo & NgtsIndexMask;
 
-            using var sw = circleRef[index].PublishEvent();
-            ref var data = ref sw.Event();
+            using var scope = _ngtsDisruptors[index].PublishEvent();
+            ref var data = ref scope.Event();
             data.StockCode = dataRef->InstrumentID;
             data.MainSeq = dataRef->ChannelNo;
             data.SubSeq = dataRef->SeqNo;
