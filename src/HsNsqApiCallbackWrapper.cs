@@ -220,9 +220,9 @@ namespace Alnonex.Api
             data.Price = Math.Round(dataRef->OrdPrice, 2, MidpointRounding.AwayFromZero);
             data.Volume = dataRef->OrdVolume;
             data.Side = dataRef->OrdSide;
-            // 49 is the character code of '1'. Only that exchange code carries an explicit add,
-            // delete or status order type, and both order numbers then take OrdNo.
-            if (dataRef->ExchangeID[0] == 49)
+            // Only the Shanghai exchange code ('1') carries an explicit add, delete or status
+            // order type, and both order numbers then take OrdNo.
+            if (dataRef->ExchangeID[0] == HsLdpApiStructures.ExchangeId.SSE[0])
             {
                 data.PriceType = HsNsqApiStructures.SZPriceType.HS_ORT_Market;
                 switch (dataRef->OrdType)

@@ -419,7 +419,7 @@ namespace Alnonex.Api.Example
             var orderField = new HsLdpApiStructures.CHSSecuReqOrderInsertField
             {
                 OrderRef = GenerateTimestampOrderRef(),
-                ExchangeID = "2",
+                ExchangeID = HsLdpApiStructures.ExchangeId.SZSE,
                 StockCode = "000002", // 万科A，不会被ST拒绝
                 Direction = HsLdpApiStructures.OrderDirection.Buy,
                 OrderCommand = HsLdpApiStructures.OrderCommand.Limit,

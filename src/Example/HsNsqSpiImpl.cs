@@ -87,8 +87,8 @@ namespace Alnonex.Api.Example
             {
                 var subscribeFields = new[]
                 {
-                    new HsNsqApiStructures.NsqReqSecuDepthMarketDataField { ExchangeID="2",InstrumentID = "000001" },
-                    new HsNsqApiStructures.NsqReqSecuDepthMarketDataField { ExchangeID= "2",InstrumentID = "000002" }
+                    new HsNsqApiStructures.NsqReqSecuDepthMarketDataField { ExchangeID=HsLdpApiStructures.ExchangeId.SZSE,InstrumentID = "000001" },
+                    new HsNsqApiStructures.NsqReqSecuDepthMarketDataField { ExchangeID= HsLdpApiStructures.ExchangeId.SZSE,InstrumentID = "000002" }
                 };
 
                 // 订阅证券深度行情数据
