@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Disruptor;
 using Disruptor.Dsl;
-using static Alnonex.Api.HsNsqApi;
 
 namespace Alnonex.Api.Example
 {
