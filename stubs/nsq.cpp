@@ -158,30 +158,30 @@ bool load_records(const std::string& path, std::vector<Record>& records) {
         if (!(s >> r.kind) || r.kind == '#') continue;
         bool ok = bool(s >> exchange >> instrument);
         r.key = instrument;
+        // Every kind of record carries the exchange, the instrument and the trading day alike.
+        auto stamp = [&](auto& f) {
+            standin::put(f.ExchangeID, exchange);
+            standin::put(f.InstrumentID, instrument);
+            f.TradeDate = date;
+        };
         if (r.kind == 'S') {
             auto& d = r.depth;
             ok = ok && (s >> d.UpdateTime >> d.LastPrice >> d.TradeVolume);
             for (int i = 0; ok && i < 10 && (s >> d.BidPrice[i]); ++i)
                 ok = bool(s >> d.BidVolume[i] >> d.AskPrice[i] >> d.AskVolume[i]);
-            standin::put(d.ExchangeID, exchange);
-            standin::put(d.InstrumentID, instrument);
-            d.TradeDate = date;
+            stamp(d);
             d.TradeBalance = d.LastPrice * d.TradeVolume;
         } else if (r.kind == 'E') {
             auto& e = r.entrust;
             ok = ok && (s >> e.ChannelNo >> e.SeqNo >> e.TransactTime >> e.OrdPrice >> e.OrdVolume
                           >> e.OrdSide >> e.OrdType >> e.OrdNo);
-            standin::put(e.ExchangeID, exchange);
-            standin::put(e.InstrumentID, instrument);
-            e.TradeDate = date;
+            stamp(e);
             e.BizIndex = e.SeqNo;
         } else if (r.kind == 'T') {
             auto& t = r.trade;
             ok = ok && (s >> t.ChannelNo >> t.SeqNo >> t.TransactTime >> t.TrdPrice >> t.TrdVolume
                           >> t.TrdBuyNo >> t.TrdSellNo >> t.TrdBSFlag);
-            standin::put(t.ExchangeID, exchange);
-            standin::put(t.InstrumentID, instrument);
-            t.TradeDate = date;
+            stamp(t);
             t.TrdMoney = t.TrdPrice * t.TrdVolume;
             t.BizIndex = t.SeqNo;
         } else {
